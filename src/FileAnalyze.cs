@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Excel = Microsoft.Office.Interop.Excel;
+using Office = Microsoft.Office.Core;
 using XlFileFormat = Microsoft.Office.Interop.Excel.XlFileFormat;
 using PowerPoint = Microsoft.Office.Interop.PowerPoint;
 using Word = Microsoft.Office.Interop.Word;
@@ -165,6 +166,17 @@ namespace WindowsFormsApplication1
         public void SetStepCount()
         {
             stepNum = shapTexts.Count + cellTexts.Count;
+        }
+
+        /// <summary>
+        /// Revision number and total editing time (minutes) from Word's or PowerPoint's built-in
+        /// document properties.
+        /// </summary>
+        public void SetDocumentProperties(object properties)
+        {
+            Office.DocumentProperties props = (Office.DocumentProperties)properties;
+            revisionNum = Convert.ToInt32(props["Revision Number"].Value);
+            editTime = Convert.ToString(props["Total Editing Time"].Value);
         }
 
     }

@@ -172,7 +172,16 @@ namespace WindowsFormsApplication1
         private void copyright_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             copyright.LinkVisited = true;
-            System.Diagnostics.Process.Start("http://www.ellenor.example/?m=0001");
+            string url = "http://www.ellenor.example/?m=0001";
+            try
+            {
+                System.Diagnostics.Process.Start(url);
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                // Mono 6.6 and later no longer hand a URL to the desktop's opener.
+                System.Diagnostics.Process.Start("xdg-open", url);
+            }
         }
     }
 }

@@ -277,9 +277,8 @@ namespace WindowsFormsApplication1
                         {
                             cellTexts.Add(tex);
 
-                            // The index i is relative to UsedRange, not the sheet row. The two
-                            // match only when the used range starts at row 1.
-                            int p = getPageOfList(pages, i);
+                            // i counts from the first row of UsedRange; page breaks are sheet rows.
+                            int p = getPageOfList(pages, range.Row + i - 1);
                             cellPages.Add(page + p);
                         }
 
