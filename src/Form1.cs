@@ -16,10 +16,11 @@ namespace WindowsFormsApplication1
             InitializeComponent();
 
             string[] args = Environment.GetCommandLineArgs();
-            // Each extra argument starts its own analysis thread. All threads share the path
-            // field, so a later argument can overwrite it before an earlier thread reads it.
+            // Each extra argument starts its own analysis thread with its own path.
             if (1 < args.Length)
             {
+                // Invoke needs the window handle, and a result can come before the form is shown.
+                CreateHandle();
                 for (int i = 1; i < args.Length; i++)
                 {
                     path = args[i];
@@ -45,14 +46,15 @@ namespace WindowsFormsApplication1
             this.Cursor = Cursors.Default;
             // Analysis runs off the UI thread so the form stays responsive while Office loads.
             // Results come back through Invoke.
-            Thread thread1 = new Thread(new ThreadStart(analyzeExe));
+            string target = path;
+            Thread thread1 = new Thread(() => analyzeExe(target));
             thread1.Start();
         }
 
         /*
          * 解析実行
          */
-        private void analyzeExe()
+        private void analyzeExe(string path)
         {
             FileAnalyze analyze;
             try
@@ -133,9 +135,7 @@ namespace WindowsFormsApplication1
                 }
                 else
                 {
-                    // This sets the TextBox from the worker thread without Invoke, unlike the
-                    // success path.
-                    textBox1.Text = "このツールでは解析できないファイルです。";
+                    this.Invoke(new MethodInvoker(delegate { textBox1.Text = "このツールでは解析できないファイルです。"; }));
                 }
             }
             finally

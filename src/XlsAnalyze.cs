@@ -200,6 +200,10 @@ namespace WindowsFormsApplication1
                 {
                     // Sheets with no values and no shapes are skipped entirely. They add no page,
                     // no sheet count and no 1000 offset.
+                    Marshal.ReleaseComObject(cell);
+                    Marshal.ReleaseComObject(range);
+                    Marshal.ReleaseComObject(shps);
+                    Marshal.ReleaseComObject(sht);
                     continue;
                 }
 
@@ -298,6 +302,7 @@ namespace WindowsFormsApplication1
                     if (shp.Type.ToString().Equals("msoPicture"))
                     {
                         imgNum++;
+                        Marshal.ReleaseComObject(shp);
                         continue;
                     }
                     else if (shp.Type.ToString().Equals("msoGroup"))

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Windows.Forms;
 using System.Xml.Serialization;
 using WindowsFormsApplication1;
 using Xunit;
@@ -45,6 +47,35 @@ public class AnalyzeTests
         Assert.Equal(4, analyze.stepNum);
         Assert.Equal(6 + 1 + 8 + 1, analyze.strNum);
         Assert.Equal(new FileInfo(cs).Length.ToString(), analyze.filesize);
+    }
+
+    [Fact]
+    public void DroppedFilesAreEachShownFromTheFormThread()
+    {
+        // The test host's own arguments each start an analysis too; none is a supported file.
+        Form1 form = new Form1();
+        BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+        TextBox box = (TextBox)typeof(Form1).GetField("textBox1", own).GetValue(form);
+        List<string> shown = new List<string>();
+        box.TextChanged += delegate { shown.Add((box.InvokeRequired ? "worker: " : "") + box.Text); };
+        string first = TempFile("first.txt", Encoding.UTF8.GetBytes("a\n"));
+        string second = TempFile("second.cs", Encoding.UTF8.GetBytes("b\n"));
+        // The second file is dropped while the first is still being analysed.
+        foreach (string path in new[] { first, second, TempFile(".pdf", new byte[1]) })
+        {
+            IDataObject data = new DataObject(DataFormats.FileDrop, new[] { path });
+            typeof(Form1).GetMethod("textBox1_DragDrop", own).Invoke(form, new object[] { box,
+                new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+        }
+        // The unsupported files' messages, sent first and quicker, are shown before the results.
+        for (DateTime end = DateTime.Now.AddSeconds(30); DateTime.Now < end && shown.Count(t => t.Contains("ファイルタイプ")) < 2;)
+        {
+            Application.DoEvents();
+        }
+        form.Dispose();
+        Assert.DoesNotContain(shown, t => t.StartsWith("worker: "));
+        Assert.Contains(shown, t => t.Contains("= " + first + "\r\n") && t.Contains("= " + Path.GetFileName(first) + "\r\n"));
+        Assert.Contains(shown, t => t.Contains("= " + second + "\r\n") && t.Contains("= " + Path.GetFileName(second) + "\r\n"));
     }
 
     [Fact]
