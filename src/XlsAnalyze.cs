@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Excel = Microsoft.Office.Interop.Excel;
-using XlFileFormat = Microsoft.Office.Interop.Excel.XlFileFormat;
-using Runtime = System.Runtime;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 

@@ -13,8 +13,6 @@ using Xdr = DocumentFormat.OpenXml.Drawing.Spreadsheet;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public enum XlFileFormat { }
-
     public enum XlRangeValueDataType { xlRangeValueDefault = 10 }
 
     public enum XlSheetVisibility { xlSheetVisible = -1, xlSheetHidden = 0, xlSheetVeryHidden = 2 }
