@@ -141,7 +141,7 @@ namespace WindowsFormsApplication1
         public void OpenFileInfo(string path)
         {
             FileInfo fi = new FileInfo(path);
-            creation = fi.CreationTime.ToString(); ;
+            creation = fi.CreationTime.ToString();
             lastaccess = fi.LastAccessTime.ToString();
             lastwrite = fi.LastWriteTime.ToString();
             filesize = fi.Length.ToString();
